@@ -1,0 +1,105 @@
+using System;
+
+namespace Sydavan.ClientMgt
+{
+	/// <summary>
+	/// This component is the root of the object hierarchy.
+	/// </summary>
+	public class SydavanRoot
+	{
+		private Store _localStore;
+		private RemoteStoreCollection _remoteStoreCollection;
+		private RemoteStore _remoteClientConfig;
+		private bool _isGeosLicensed;
+
+		private void RefreshRemoteStoreCollection()
+		{
+			try
+			{
+				if (_remoteStoreCollection == null)
+				{
+					_remoteStoreCollection = new RemoteStoreCollection();
+				}
+				else
+				{
+					_remoteStoreCollection.Refresh();
+				}
+				_isGeosLicensed = true;
+			}
+			catch (GeoServerNotLicensedException)
+			{
+				_isGeosLicensed = false;
+			}
+		}
+
+		private void Refresh()
+		{
+			IAsyncResult asyncResult = null;
+
+			asyncResult = _localStore.BeginRefresh(null, null);
+			RefreshRemoteStoreCollection();
+			_localStore.EndRefresh(asyncResult);
+		}
+
+		public SydavanRoot()
+		{
+			_localStore = new Store();
+			_remoteStoreCollection = null;
+			Refresh();
+		}
+
+		/// <summary>The Store object for the local store.  Has type <code>IStore</code>.</summary>
+		public IStore LocalStore
+		{
+			get
+			{
+				IStore tmp = _localStore;
+				return tmp;
+			}
+		}
+		
+		/// <summary>A collection of remote stores.  Has type <code>IRemoteStoreCollection</code>.</summary>
+		public IRemoteStoreCollection RemoteStores
+		{
+			get
+			{
+				if (_remoteStoreCollection == null)
+				{
+					RefreshRemoteStoreCollection();
+				}
+				IRemoteStoreCollection tmp = _remoteStoreCollection;
+				return tmp;
+			}
+		}
+
+		/// <summary>True if this system has been licensed to connect to
+		/// remote store servers.</summary>
+		public bool IsGeosLicensed
+		{
+			get
+			{
+				RefreshRemoteStoreCollection();
+				bool tmp = _isGeosLicensed;
+				return tmp;
+			}
+		}
+		public void SetClientRetryParameters(int numTries, int secondsBetweenTries)
+		{
+			int climgtStatus;
+			
+			if (numTries < 1 || numTries > 10)
+			{
+				throw new ArgumentOutOfRangeException("numTries");
+			}
+			if (secondsBetweenTries < 0 || secondsBetweenTries > 30)				
+			{
+				throw new ArgumentOutOfRangeException("secondsBetweenTries");
+			}
+			climgtStatus = api.Climgt_set_retry_params(numTries, secondsBetweenTries);
+			if (climgtStatus != 1)
+			{
+				throw new ClientManagementException(climgtStatus.ToString() + " returned from Climgt_set_retry_params");
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace Sydavan.ClientMgt
+{				
+	internal class GetHostInfoWorkItem : WorkItem
+	{
+		uint			_host_id;
+
+		public MGTI_HOST_INFO	host_info;
+
+		public GetHostInfoWorkItem(uint host_id, AsyncCallback callback, object asyncState) : base (callback, asyncState) 
+		{
+			_host_id = host_id;
+		}	
+
+		internal override bool IsEquivalentRequest(object workItem)
+		{
+			GetHostInfoWorkItem other = null;
+			other = (GetHostInfoWorkItem)workItem;
+			return (other._host_id == _host_id);
+		}
+
+		internal override int GetRequestHashCode()
+		{
+			return (int)_host_id | (typeof(GetHostInfoWorkItem).GetHashCode() << 5);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Sydavan.ClientMgt
+{
+	internal class InitWorkItem : WorkItem
+	{
+		static bool _initialized = false;
+
+		public InitWorkItem(AsyncCallback callback, object asyncState) : base (callback, asyncState) {}	
+
+		public override void DoWork()
+		{
+			if (!_initialized)
+			{
+	            Module1.Climgt_init();
+	            _initialized = true;
+			}
+			Utility.DbgTrace("Climgt_init()");
+		}
+	}
+}
