@@ -99,7 +99,8 @@ namespace Sydavan.ClientMgt
     {
         HOST_START = 1,
         HOST_STOP = 2,
-        HOST_RESTART = 3
+        HOST_RESTART = 3,
+        HOST_RESET = 4
     }
 
     public delegate void HostChangedEventHandler(IHost host);

@@ -95,7 +95,7 @@ namespace Sydavan.ClientMgt
 			{
 				throw new ArgumentOutOfRangeException("secondsBetweenTries");
 			}
-			climgtStatus = api.Climgt_set_retry_params(numTries, secondsBetweenTries);
+			climgtStatus = CLIMGT_Interop.Climgt_set_retry_params(numTries, secondsBetweenTries);
 			if (climgtStatus != 1)
 			{
 				throw new ClientManagementException(climgtStatus.ToString() + " returned from Climgt_set_retry_params");

@@ -48,7 +48,7 @@ namespace Sydavan.ClientMgt
         {
             get
             {
-                UInt32 ClimgtVersion = NativeMethods.Climgt_get_version();
+                UInt32 ClimgtVersion = CLIMGT_Interop.Climgt_get_version();
                 Version v = VersionFromULONG(ClimgtVersion);
                 return v;
             }

@@ -55,6 +55,21 @@ namespace Sydavan.ClientMgt
     {
         private uint _host_id;
         private MGTI_HOST_INFO host_info;
+
+        public unsafe SetHostInfoWorkItem(MGTI_HOST_INFO* host_info, AsyncCallback callback, object asyncState)
+            : base(callback, asyncState)
+        {
+            this.host_info = *host_info;
+            _host_id = host_info->host_id;
+        }
+
+        public override void DoWork()
+        {
+            int result;
+            result = CLIMGT_Interop.Climgt_set_host_info(_host_id, ref host_info);
+            Utility.DbgTrace("Climgt_set_host_info({0}); returns {1}", Utility.IPAddressFromUInt(_host_id), (StateServerErrors)result);
+            AsyncResult.Exception = TranslateStatus(_host_id, result);
+        }
     }
 
     /* ------------------------------- */
@@ -67,6 +82,23 @@ namespace Sydavan.ClientMgt
     {
         private string storeName;
         private MGTI_REM_STORE_INFO store_info;
+
+        public unsafe SetRemoteStoreInfoWorkItem(string storeName, MGTI_REM_STORE_INFO* store_info, AsyncCallback callback, object asyncState)
+            : base(callback, asyncState)
+        {
+            this.storeName = storeName;
+            this.store_info = *store_info;
+        }
+
+        public override unsafe void DoWork()
+        {
+            int result;
+            MGTI_REM_STORE_INFO info = store_info;
+
+            result = CLIMGT_Interop.Climgt_set_remstore_info(storeName, &info, 2);
+            Utility.DbgTrace("Climgt_set_remstore_info({0}, info, CHANGE_ITEM); returns {1}", storeName, result);
+            AsyncResult.Exception = TranslateStatus(result);
+        }
     }
 
     /* ---------------------- */

@@ -12,13 +12,14 @@ namespace Sydavan.ClientMgt
 	{
 		static bool isCliMgtInitialized = false;
 
-		Queue workQueue = new Queue();
+		WorkItemQueue workQueue = new WorkItemQueue();
 		bool workerThreadRunning = false;
 
 
 		void ProcessQueue(object ignored) 
 		{
 			WorkItem workItem = null;
+			WorkItem equivalentWorkItem = null;
 			Exception exception = null;
 
 			// take the next work item off the queue 
@@ -62,6 +63,19 @@ namespace Sydavan.ClientMgt
 				workItem.AsyncResult.SetComplete();
 				Utility.FireEvent(workItem.Callback, workItem.AsyncResult);
 
+				//
+				// the equivalent work items queued behind this one share its outcome
+				//
+				equivalentWorkItem = workItem.NextEquivalentWorkItem();
+				while (equivalentWorkItem != null)
+				{
+					equivalentWorkItem.AsyncResult.Result = workItem.AsyncResult.Result;
+					equivalentWorkItem.AsyncResult.Exception = workItem.AsyncResult.Exception;
+					equivalentWorkItem.AsyncResult.SetComplete();
+					Utility.FireEvent(equivalentWorkItem.Callback, equivalentWorkItem.AsyncResult);
+					equivalentWorkItem = equivalentWorkItem.NextEquivalentWorkItem();
+				}
+
 
 				//
 				// Remove another item from the queue, quit if no more
@@ -93,7 +107,7 @@ namespace Sydavan.ClientMgt
 				{
 					if (!isCliMgtInitialized)
 					{
-                        Module1.Climgt_init();
+                        CLIMGT_Interop.Climgt_init();
 						isCliMgtInitialized = true;
 					}
 				}

@@ -17,7 +17,7 @@ namespace Sydavan.ClientMgt
 		public override void DoWork()
 		{
 			int result;
-            result = Module1.Climgt_cmd_host(_host_id, _command);
+            result = CLIMGT_Interop.Climgt_cmd_host(_host_id, _command);
 			Utility.DbgTrace("Climgt_cmd_host({0}, {1}): returns {2}", 
 				Utility.IPAddressFromUInt(_host_id), (Commands)_command, (StateServerErrors)result);
 			AsyncResult.Exception = TranslateStatus(_host_id, result);
@@ -46,7 +46,7 @@ namespace Sydavan.ClientMgt
 		public override void DoWork()
 		{
 			int result;
-            result = Module1.Climgt_clear_store();
+            result = CLIMGT_Interop.Climgt_clear_store();
 			Utility.DbgTrace("Climgt_clear_store(); returns {0}", result);
 			AsyncResult.Exception = TranslateStatus(0, result);
 		}
@@ -72,7 +72,7 @@ namespace Sydavan.ClientMgt
 		public override void DoWork()
 		{
 			int result;
-            result = Module1.Climgt_test_store();
+            result = CLIMGT_Interop.Climgt_test_store();
 			Utility.DbgTrace("Climgt_test_store(); returns {0}", result);
 			AsyncResult.Exception = TranslateStatus(0, result);
 		}
@@ -102,6 +102,20 @@ namespace Sydavan.ClientMgt
 		{
 			return typeof(StartBackupWorkItem).GetHashCode();
 		}
+
+		public StartBackupWorkItem(CLIMGT_BR_ARGS br_args, AsyncCallback callback, object asyncState) : base (callback, asyncState) 
+		{
+			this.br_args = br_args;
+			this.br_args.operationType = (uint)BackRestStatus.Backup;
+		}
+
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_backrest_start(ref br_args);
+			Utility.DbgTrace("Climgt_backrest_start({0}, BACKUP); returns {1}", br_args.path, result);
+			AsyncResult.Exception = TranslateStatus(result);
+		}
 	}
 
 
@@ -117,6 +131,20 @@ namespace Sydavan.ClientMgt
 		internal override int GetRequestHashCode()
 		{
 			return typeof(StartRestoreWorkItem).GetHashCode();
+		}
+
+		public StartRestoreWorkItem(CLIMGT_BR_ARGS br_args, AsyncCallback callback, object asyncState) : base (callback, asyncState) 
+		{
+			this.br_args = br_args;
+			this.br_args.operationType = (uint)BackRestStatus.Restore;
+		}
+
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_backrest_start(ref br_args);
+			Utility.DbgTrace("Climgt_backrest_start({0}, RESTORE); returns {1}", br_args.path, result);
+			AsyncResult.Exception = TranslateStatus(result);
 		}
 	}
 
@@ -136,6 +164,17 @@ namespace Sydavan.ClientMgt
 		{
 			return typeof(CancelBackRestWorkItem).GetHashCode();
 		}
+
+		public override void DoWork()
+		{
+			int status;
+			uint cancelResult;
+			status = CLIMGT_Interop.Climgt_backrest_cancel(out cancelResult);
+			result = (BackRestResult)cancelResult;
+			Utility.DbgTrace("Climgt_backrest_cancel(); returns {0}, {1}", status, result);
+			AsyncResult.Exception = TranslateStatus(status);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -153,6 +192,15 @@ namespace Sydavan.ClientMgt
 		internal override int GetRequestHashCode()
 		{
 			return typeof(GetBackRestStatusWorkItem).GetHashCode();
+		}
+
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_backrest_poll(out poll_results);
+			Utility.DbgTrace("Climgt_backrest_poll(); returns {0}", result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
 		}
 	}
 
@@ -175,6 +223,25 @@ namespace Sydavan.ClientMgt
 		{
 			return typeof(GetAppNamesWorkItem).GetHashCode();
 		}
+
+		public override void DoWork()
+		{
+			int result;
+			uint count = 0;
+			string[] names = null;
+
+			result = CLIMGT_Interop.Climgt_get_app_names(null, ref count);
+			if (result == (int)StateServerErrors.OK)
+			{
+				names = new string[count];
+				result = CLIMGT_Interop.Climgt_get_app_names(names, ref count);
+				for (uint i = 0; i < count; i++)
+					appNames.Add(names[i]);
+			}
+			Utility.DbgTrace("Climgt_get_app_names(); returns {0}, {1} apps", result, appNames.Count);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -192,6 +259,28 @@ namespace Sydavan.ClientMgt
 		internal override int GetRequestHashCode()
 		{
 			return typeof(GetClientInfoWorkItem).GetHashCode();
+		}
+
+		public override void DoWork()
+		{
+			int result;
+			RemoteStoreInfo[] remoteStores = null;
+
+			clientAndStoreInfo = new ClientAndStoreInfo();
+			result = CLIMGT_Interop.Climgt_get_cli_info(out clientAndStoreInfo.clientInfo);
+			if (result == (int)StateServerErrors.OK)
+			{
+				remoteStores = new RemoteStoreInfo[clientAndStoreInfo.clientInfo.numRemStores];
+				for (int i = 0; i < remoteStores.Length && result == (int)StateServerErrors.OK; i++)
+				{
+					remoteStores[i].name = clientAndStoreInfo.clientInfo.remStoreNames[i];
+					result = CLIMGT_Interop.Climgt_get_remstore_info(remoteStores[i].name, out remoteStores[i].mgti_wrapper);
+				}
+				clientAndStoreInfo.remoteStores = remoteStores;
+			}
+			Utility.DbgTrace("Climgt_get_cli_info(); returns {0}", result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
 		}
 	}
 
@@ -217,6 +306,26 @@ namespace Sydavan.ClientMgt
 		{
 			return typeof(GetClientStatsWorkItem).GetHashCode();
 		}
+
+		public override void DoWork()
+		{
+			int result;
+			MGTI_CLI_INFO clientInfo;
+
+			result = CLIMGT_Interop.Climgt_get_cli_info(out clientInfo);
+			if (result == (int)StateServerErrors.OK)
+			{
+				remoteStoreStats = new RemoteStoreStats[clientInfo.numRemStores];
+				for (int i = 0; i < remoteStoreStats.Length && result == (int)StateServerErrors.OK; i++)
+				{
+					remoteStoreStats[i].name = clientInfo.remStoreNames[i];
+					result = CLIMGT_Interop.Climgt_get_remstore_stats(remoteStoreStats[i].name, out remoteStoreStats[i].mgti_wrapper);
+				}
+			}
+			Utility.DbgTrace("Climgt_get_cli_info(), Climgt_get_remstore_stats(); returns {0}", result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -241,6 +350,15 @@ namespace Sydavan.ClientMgt
 			return typeof(GetRemoteStoreInfoWorkItem).GetHashCode() ^ 
 				   storeName.GetHashCode();
 		}
+
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_get_remstore_info(storeName, out store_info);
+			Utility.DbgTrace("Climgt_get_remstore_info({0}); returns {1}", storeName, result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -261,6 +379,25 @@ namespace Sydavan.ClientMgt
 			this.gatewayIp = gatewayIp;
 			this.gatewayPort = gatewayPort;
 		}	
+
+		unsafe public override void DoWork()
+		{
+			int result;
+			MGTI_REM_STORE_INFO info = new MGTI_REM_STORE_INFO();
+			MGTI_GATEWAY_DESCR bootstrap = new MGTI_GATEWAY_DESCR();
+
+			bootstrap.gatewayName = gatewayIp.ToString();
+			bootstrap.svrPort = (uint)gatewayPort;
+			info.managementPort = (uint)managementPort;
+			info.numGateways = 1;
+			info.gateways = new MGTI_GATEWAY_DESCR[] { bootstrap };
+			result = CLIMGT_Interop.Climgt_set_remstore_info(storeName, &info, 0);
+			if (result == (int)StateServerErrors.OK)
+				result = CLIMGT_Interop.Climgt_get_remstore_info(storeName, out remstore_info);
+			Utility.DbgTrace("Climgt_set_remstore_info({0}, info, ADD_ITEM); returns {1}", storeName, result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -285,6 +422,15 @@ namespace Sydavan.ClientMgt
 			return typeof(GetRemoteStoreStatsWorkItem).GetHashCode() ^ 
 				   storeName.GetHashCode();
 		}
+
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_get_remstore_stats(storeName, out store_stats);
+			Utility.DbgTrace("Climgt_get_remstore_stats({0}); returns {1}", storeName, result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -303,7 +449,7 @@ namespace Sydavan.ClientMgt
             sbyte* ansiName = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(storeName).ToPointer();
 			try
 			{
-                result = Module1.Climgt_set_remstore_info(ansiName, null, 1);
+                result = CLIMGT_Interop.Climgt_set_remstore_info(ansiName, null, 1);
 
 				Utility.DbgTrace("Climgt_set_remstore_info(ansiName, NULL, REMOVE_ITEM); returns {0}", result);
 				AsyncResult.Exception = TranslateStatus(result);
@@ -331,6 +477,19 @@ namespace Sydavan.ClientMgt
 			this.ipAddress = ipAddress;
 			this.port = port;
 		}
+
+		public override void DoWork()
+		{
+			int result;
+			MGTI_GATEWAY_DESCR gateway = new MGTI_GATEWAY_DESCR();
+
+			gateway.gatewayName = ipAddress.ToString();
+			gateway.svrPort = (uint)port;
+			result = CLIMGT_Interop.Climgt_set_remstore_gateway(storeName, ref gateway, 0);
+			Utility.DbgTrace("Climgt_set_remstore_gateway({0}, {1}, ADD_ITEM); returns {2}", storeName, ipAddress, result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
 	}
 
 
@@ -346,6 +505,19 @@ namespace Sydavan.ClientMgt
 			this.storeName = storeName;
 			this.ipAddress = ipAddress;
 			this.port = port;
+		}
+
+		public override void DoWork()
+		{
+			int result;
+			MGTI_GATEWAY_DESCR gateway = new MGTI_GATEWAY_DESCR();
+
+			gateway.gatewayName = ipAddress.ToString();
+			gateway.svrPort = (uint)port;
+			result = CLIMGT_Interop.Climgt_set_remstore_gateway(storeName, ref gateway, 1);
+			Utility.DbgTrace("Climgt_set_remstore_gateway({0}, {1}, REMOVE_ITEM); returns {2}", storeName, ipAddress, result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
 		}
 	}
 
@@ -368,7 +540,7 @@ namespace Sydavan.ClientMgt
             sbyte* ansiName = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(_storeName).ToPointer();
 			try
 			{
-                result = Module1.Climgt_cli_cmd(_command, ansiName);
+                result = CLIMGT_Interop.Climgt_cli_cmd(_command, ansiName);
 
 				Utility.DbgTrace("Climgt_cli_cmd(command, ansiName); returns {0}", result);
 				AsyncResult.Exception = TranslateStatus(result);

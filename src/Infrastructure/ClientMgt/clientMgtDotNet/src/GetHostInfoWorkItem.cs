@@ -13,6 +13,15 @@ namespace Sydavan.ClientMgt
 			_host_id = host_id;
 		}	
 
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_get_host_info(_host_id, out host_info);
+			Utility.DbgTrace("Climgt_get_host_info({0}); returns {1}", Utility.IPAddressFromUInt(_host_id), (StateServerErrors)result);
+			AsyncResult.Exception = TranslateStatus(_host_id, result);
+			AsyncResult.Result = this;
+		}
+
 		internal override bool IsEquivalentRequest(object workItem)
 		{
 			GetHostInfoWorkItem other = null;

@@ -8,6 +8,15 @@ namespace Sydavan.ClientMgt
 
 		public GetStoreInfoWorkItem(AsyncCallback callback, object asyncState) : base (callback, asyncState) {}	
 
+		public override void DoWork()
+		{
+			int result;
+			result = CLIMGT_Interop.Climgt_get_store_info(out store_info);
+			Utility.DbgTrace("Climgt_get_store_info(); returns {0}", (StateServerErrors)result);
+			AsyncResult.Exception = TranslateStatus(result);
+			AsyncResult.Result = this;
+		}
+
 		internal override bool IsEquivalentRequest(object workItem)
 		{
 			return (workItem.GetType() == typeof(GetStoreInfoWorkItem));

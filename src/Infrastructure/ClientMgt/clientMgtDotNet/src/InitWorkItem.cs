@@ -12,7 +12,7 @@ namespace Sydavan.ClientMgt
 		{
 			if (!_initialized)
 			{
-	            Module1.Climgt_init();
+	            CLIMGT_Interop.Climgt_init();
 	            _initialized = true;
 			}
 			Utility.DbgTrace("Climgt_init()");

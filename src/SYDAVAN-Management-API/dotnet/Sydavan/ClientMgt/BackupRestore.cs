@@ -12,7 +12,7 @@ namespace Sydavan.ClientMgt
 	/// </summary>
 	public partial class BackupRestore
 	{
-		private CLIMGT_Interop.CLIMGT_BR_POLL_RESULTS poll_result;
+		private CLIMGT_BR_POLL_RESULTS poll_result;
 		private string lastRunSummary ;
 
 		/// <summary>
@@ -41,13 +41,13 @@ namespace Sydavan.ClientMgt
 		/// In order to backup a SYDAVAN machine, first call the BeginBackup operation and do not call the corresponding EndBackup
 		/// method until the asynchronous operation has completed.</para>
 		/// </summary>
-		/// <param name="br_args">An unsafe (within the Climgt Interop layer) pointer to an CLIMGT_Interop.CLIMGT_BR_ARGS object, which specifies the path, appIdType, appId, backup_type, and desired attributes for the backup.</param>
+		/// <param name="br_args">An unsafe (within the Climgt Interop layer) pointer to an CLIMGT_BR_ARGS object, which specifies the path, appIdType, appId, backup_type, and desired attributes for the backup.</param>
 		/// <param name="callback">When the request has completed, the callback function provides information about the backup
 		/// operation.  Call the EndBackup method to finalize the request.</param>
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.  Will not be altered
 		/// by this method.</param>
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
-		public unsafe IAsyncResult BeginBackup(CLIMGT_Interop.CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
+		public unsafe IAsyncResult BeginBackup(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
 			IAsyncResult retVal;
 
@@ -81,13 +81,13 @@ namespace Sydavan.ClientMgt
 		/// <para>In order to invoke a restore operation, first call the BeginRestore() operation, and then
 		/// call the corresponding EndRestore operation after the BeginRestore() has finished.</para>
 		/// </summary>
-		/// <param name="br_args">An unsafe (within the Climgt Interop layer) pointer to an CLIMGT_Interop.CLIMGT_BR_ARGS object, which specifies the path, appIdType, appId, backup_type, overwrite, and desired attributes for the pending restore operation.</param>
+		/// <param name="br_args">An unsafe (within the Climgt Interop layer) pointer to an CLIMGT_BR_ARGS object, which specifies the path, appIdType, appId, backup_type, overwrite, and desired attributes for the pending restore operation.</param>
 		/// <param name="callback">When the request has completed, the callback function provides information about the restore
 		/// operation.</param>
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.  Will not be altered
 		/// by this method.</param>
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
-		public unsafe IAsyncResult BeginRestore(CLIMGT_Interop.CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
+		public unsafe IAsyncResult BeginRestore(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
 			IAsyncResult retVal;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Net;
-using Sydavan.FilterMaintenance;
 
 namespace Sydavan.ClientMgt
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Net;
 using System.Threading;
-using Sydavan.FilterMaintenance;
 
 namespace Sydavan.ClientMgt
 {
@@ -37,7 +36,7 @@ namespace Sydavan.ClientMgt
 		/// Merges the given list of gateway descriptions into the collection of Gateway objects
 		/// maintained by this GatewayCollection.
 		/// </summary>
-        unsafe protected internal void Refresh(int numGateways, Sydavan.ClientMgt.CLIMGT_Interop.MGTI_GATEWAY_DESCR* gatewayList)
+        unsafe protected internal void Refresh(int numGateways, MGTI_GATEWAY_DESCR* gatewayList)
 		{
 			GatewayCollection refreshList = null;
 			int n, diff;

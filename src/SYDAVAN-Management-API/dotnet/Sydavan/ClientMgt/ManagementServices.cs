@@ -159,6 +159,19 @@ namespace Sydavan.ClientMgt
 		}
 
 		/// <summary>
+		/// Ends a pending asynchronous GetHostInfo request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The MGTI_HOST_INFO of the host.</returns>
+		public MGTI_HOST_INFO EndGetHostInfo(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((GetHostInfoWorkItem)mgtiAsyncResult.Result).host_info;
+		}
+
+		/// <summary>
 		/// Queues an asynchronous SetHostInfo request, and returns an object that contains
 		/// information about the request's execution.
 		/// </summary>
@@ -166,7 +179,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="callback">When the request has completed, the callback function provides information about the set
 		/// operation</param>
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.</param>
-		public unsafe IAsyncResult BeginSetHostInfo(CLIMGT_Interop.MGTI_HOST_INFO* host_info, AsyncCallback callback, object asyncState)
+		public unsafe IAsyncResult BeginSetHostInfo(MGTI_HOST_INFO* host_info, AsyncCallback callback, object asyncState)
 		{
 			SetHostInfoWorkItem workItem = null;
 
@@ -202,6 +215,19 @@ namespace Sydavan.ClientMgt
 			workItem = new GetStoreInfoWorkItem(callback, asyncState);
 			QueueWorkItem(workItem);
 			return workItem.AsyncResult;
+		}
+
+		/// <summary>
+		/// Ends a pending asynchronous GetStoreInfo request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The MGTI_STOR_INFO of the local store.</returns>
+		public MGTI_STOR_INFO EndGetStoreInfo(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((GetStoreInfoWorkItem)mgtiAsyncResult.Result).store_info;
 		}
 
 		/// <summary>
@@ -346,6 +372,19 @@ namespace Sydavan.ClientMgt
 		}
 
 		/// <summary>
+		/// Ends a pending asynchronous GetRemoteStoreInfo request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The MGTI_REM_STORE_INFO of the remote store.</returns>
+		public MGTI_REM_STORE_INFO EndGetRemoteStoreInfo(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((GetRemoteStoreInfoWorkItem)mgtiAsyncResult.Result).store_info;
+		}
+
+		/// <summary>
 		/// Queues an asynchronous GetRemoteStoreStats request, and returns an object that contains
 		/// information about the request's execution.
 		/// </summary>
@@ -362,6 +401,19 @@ namespace Sydavan.ClientMgt
 			workItem = new GetRemoteStoreStatsWorkItem(storeName, callback, asyncState);
 			QueueWorkItem(workItem);
 			return workItem.AsyncResult;
+		}
+
+		/// <summary>
+		/// Ends a pending asynchronous GetRemoteStoreStats request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The MGTI_REM_STORE_STATS of the remote store.</returns>
+		public MGTI_REM_STORE_STATS EndGetRemoteStoreStats(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((GetRemoteStoreStatsWorkItem)mgtiAsyncResult.Result).store_stats;
 		}
 
 		/// <summary>
@@ -385,6 +437,19 @@ namespace Sydavan.ClientMgt
 			workItem = new AddRemoteStoreWorkItem(storeName, managementPort, gatewayIp, gatewayPort, callback, asyncState);
 			QueueWorkItem(workItem);
 			return workItem.AsyncResult;
+		}
+
+		/// <summary>
+		/// Ends a pending asynchronous AddRemoteStore request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The MGTI_REM_STORE_INFO of the new remote store.</returns>
+		public MGTI_REM_STORE_INFO EndAddRemoteStore(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((AddRemoteStoreWorkItem)mgtiAsyncResult.Result).remstore_info;
 		}
 
 		/// <summary>
@@ -523,7 +588,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.
 		/// Will not be altered by this method.</param>
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
-		public unsafe IAsyncResult BeginSetRemoteStoreInfo(string storeName, CLIMGT_Interop.MGTI_REM_STORE_INFO* store_info, 
+		public unsafe IAsyncResult BeginSetRemoteStoreInfo(string storeName, MGTI_REM_STORE_INFO* store_info, 
 			AsyncCallback callback, object asyncState)
 		{
 			SetRemoteStoreInfoWorkItem workItem = null;
@@ -553,7 +618,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.  Will not be altered
 		/// by this method.</param>
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
-		public unsafe IAsyncResult BeginStartBackup(CLIMGT_Interop.CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
+		public unsafe IAsyncResult BeginStartBackup(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
 			StartBackupWorkItem workItem = null;
 
@@ -583,7 +648,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncState">An optional object that holds state information for this asynchronous operation.  Will not be altered
 		/// by this method.</param>
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
-		public unsafe IAsyncResult BeginStartRestore(CLIMGT_Interop.CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
+		public unsafe IAsyncResult BeginStartRestore(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
 			StartRestoreWorkItem workItem = null;
 
@@ -629,8 +694,8 @@ namespace Sydavan.ClientMgt
 		public BackRestResult EndBackRestCancel(IAsyncResult asyncResult)
 		{
 			MgtiAsyncResult mgtiAsyncResult = null;
-			BackRestResult result = null;
-			BackRestResult retVal = null;
+			BackRestResult result = BackRestResult.Ok;
+			BackRestResult retVal = BackRestResult.Ok;
 
 			mgtiAsyncResult = WaitToComplete(asyncResult);
 			result = ((CancelBackRestWorkItem)mgtiAsyncResult.Result).result;
@@ -654,6 +719,19 @@ namespace Sydavan.ClientMgt
 			workItem = new GetBackRestStatusWorkItem(callback, asyncState);
 			QueueWorkItem(workItem);
 			return workItem.AsyncResult;
+		}
+
+		/// <summary>
+		/// Ends a pending asynchronous GetBackRestStatus request.
+		/// </summary>
+		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
+		/// <returns>The poll results of the current or last backup or restore.</returns>
+		public CLIMGT_BR_POLL_RESULTS EndGetBackRestStatus(IAsyncResult asyncResult)
+		{
+			MgtiAsyncResult mgtiAsyncResult = null;
+
+			mgtiAsyncResult = WaitToComplete(asyncResult);
+			return ((GetBackRestStatusWorkItem)mgtiAsyncResult.Result).poll_results;
 		}
 
 		/// <summary>

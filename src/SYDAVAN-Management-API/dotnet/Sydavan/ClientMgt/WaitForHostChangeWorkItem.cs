@@ -8,7 +8,7 @@ namespace Sydavan.ClientMgt
 		private uint _host_id;
 
 		// Holds the latest host_info object.
-		public CLIMGT_Interop.MGTI_HOST_INFO host_info;
+		public MGTI_HOST_INFO host_info;
 
 		internal override bool IsEquivalentRequest(object workItem)
 		{

@@ -134,7 +134,7 @@ internal class WorkItemQueue : Queue
         else
         {
             // Didn't find an equivalent queue item.  Add the new work item.
-            lookupTable.Add(obj, null);
+            lookupTable.Add(obj, obj);
             base.Enqueue(obj);
         }
     }
