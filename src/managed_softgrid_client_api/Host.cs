@@ -178,6 +178,11 @@ namespace Sydavan.ClientMgt
             {
                 return _ipAddress;
             }
+            set
+            {
+                EnsureWritable();
+                _ipAddress = value;
+            }
         }
 
         /// <summary>
@@ -356,7 +361,7 @@ namespace Sydavan.ClientMgt
             AsyncCallback callback, Object asyncState)
         {
             return ManagementServices.Instance.BeginDoCommand (HostID, 
-                (uint) HostCommand.START, callback, asyncState);
+                (uint) Commands.HOST_START, callback, asyncState);
         }
 
         /// <summary>
@@ -422,7 +427,7 @@ namespace Sydavan.ClientMgt
         public virtual IAsyncResult BeginStop(AsyncCallback callback, Object asyncState)
         {
             return ManagementServices.Instance.BeginDoCommand(HostID, 
-                (uint) HostCommand.STOP, callback, asyncState);
+                (uint) Commands.HOST_STOP, callback, asyncState);
         }
 
         /// <summary>
@@ -495,7 +500,7 @@ namespace Sydavan.ClientMgt
         public virtual IAsyncResult BeginRestartService(AsyncCallback callback, Object asyncState)
         {
             return ManagementServices.Instance.BeginDoCommand (HostID, 
-                (uint) HostCommand.RESET, callback, asyncState);
+                (uint) Commands.HOST_RESET, callback, asyncState);
         }
 
         /// <summary>
