@@ -219,6 +219,10 @@ namespace Sydavan.ClientMgt
             {
 				return _managementPort;
 			}
+			set
+            {
+				SetInfo (value, _autoStart);
+			}
 		}
 
 		/// <summary>

@@ -95,6 +95,14 @@ namespace Sydavan.ClientMgt
         ERR_VAL_BAD_INT_PORT = 47
     }
 
+    internal enum ClientCommand
+    {
+        START = 1,
+        STOP = 2,
+        SYNC = 3,
+        TEST = 4
+    }
+
     internal enum Commands
     {
         HOST_START = 1,
