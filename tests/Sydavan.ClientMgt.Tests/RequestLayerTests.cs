@@ -129,6 +129,9 @@ namespace Sydavan.ClientMgt.Tests
 
             RemoteStoreStats[] all = Services.EndGetClientStats(Services.BeginGetClientStats(null, null));
             Assert.Equal("East", Assert.Single(all).name);
+            ClientAndStoreInfo client = Services.EndGetClientInfo(Services.BeginGetClientInfo(null, null));
+            Assert.Equal(1u, client.clientInfo.numRemStores);
+            Assert.Equal(730u, Assert.Single(client.remoteStores).mgti_wrapper.managementPort);
             Services.EndRemoveRemoteStore(Services.BeginRemoveRemoteStore("East", null, null));
             Assert.Throws<RemoteStoreNotFoundException>(() => Services.EndRemoveRemoteStore(Services.BeginRemoveRemoteStore("East", null, null)));
             Assert.Empty(Services.EndGetClientStats(Services.BeginGetClientStats(null, null)));
