@@ -583,13 +583,14 @@ namespace Sydavan.ClientMgt
 				else if (action == 1)
 				{
 					remoteStores.Remove(name);
+					return OK;
 				}
 				else if (action != 2)
 				{
 					return BAD_ARGS;
 				}
-				store.managementPort = info != null ? info->managementPort : store.managementPort;
-				store.autoStart = info != null ? info->autoStart : store.autoStart;
+				store.managementPort = info->managementPort;
+				store.autoStart = info->autoStart;
 				return OK;
 			}
 		}

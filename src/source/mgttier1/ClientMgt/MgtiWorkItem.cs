@@ -138,16 +138,11 @@ namespace Sydavan.ClientMgt
         /// <returns>null on success, else the exception to throw.</returns>
         protected Exception TranslateStatus(uint hostId, int status)
         {
-            Exception retVal = null;
+            Exception retVal = TranslateStatus(status);
 
             if (status == (int)StateServerErrors.NOT_FOUND)
             {
-                StateChangeServices.Instance.UpdateLocalHostStatus(status);
                 retVal = new ClientManagementException(StringResources.ERR_BAD_HOST_ID + ": " + Utility.IPAddressFromUInt(hostId));
-            }
-            else
-            {
-                retVal = TranslateStatus(status);
             }
             return retVal;
         }
