@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
@@ -30,6 +31,12 @@ namespace Sydavan.ClientMgt.Tests
             return Array.ConvertAll(tmp, g => g.IPAddress + ":" + g.Port);
         }
 
+        /// <summary>A handler bound to a static method, which fails.</summary>
+        static void ThrowingHandler(IRemoteStore store)
+        {
+            throw new InvalidOperationException(store.Name);
+        }
+
         [Fact]
         public void WithoutTheLicenceThereAreNoRemoteStores()
         {
@@ -49,10 +56,15 @@ namespace Sydavan.ClientMgt.Tests
             SydavanRoot root = new SydavanRoot();
             List<string> added = new List<string>();
             Assert.True(root.IsGeosLicensed);
+            root.RemoteStores.RemoteStoreAdded += ThrowingHandler;
             root.RemoteStores.RemoteStoreAdded += s => { lock (added) added.Add(s.Name); };
 
             root.RemoteStores.Add("West", 730, new Gateway(Ip("127.0.0.5"), 731));
+            IEnumerator before = root.RemoteStores.GetEnumerator();
             root.RemoteStores.Add("East", 720, new Gateway(Ip("127.0.0.5"), 721));
+            Assert.True(before.MoveNext());
+            Assert.Equal("West", ((IRemoteStore)before.Current).Name);
+            Assert.False(before.MoveNext());
 
             Assert.Equal(2, root.RemoteStores.Count);
             Assert.Equal("East", root.RemoteStores[0].Name);
@@ -109,11 +121,15 @@ namespace Sydavan.ClientMgt.Tests
         public void GatewaysKeepTheirOrder()
         {
             IRemoteStore store = LicensedStores()["East"];
+            IEnumerator before = store.Gateways.GetEnumerator();
 
             store.Gateways.Add(Ip("127.0.0.6"), 721);
             store.Gateways.Add(Ip("127.0.0.4"), 721);
             store.Gateways.Add(Ip("127.0.0.5"), 701);
             Assert.Equal(new[] { "127.0.0.4:721", "127.0.0.5:701", "127.0.0.5:721", "127.0.0.6:721" }, Gateways(store));
+            Assert.True(before.MoveNext());
+            Assert.Equal(721, ((IGateway)before.Current).Port);
+            Assert.False(before.MoveNext());
             CliMgtParameterException e = Assert.Throws<CliMgtParameterException>(() => store.Gateways.Add(Ip("127.0.0.4"), 721));
             Assert.Equal(BadParameterErrorValues.ERR_VAL_DUP_GATEWAY, e.BadParameter);
 

@@ -162,7 +162,8 @@ namespace Sydavan.ClientMgt
             Monitor.Enter (_remoteStores);
             try
             {
-                return _remoteStores.Values.GetEnumerator();
+                // Create a copy so it's bounded in time.
+                return new ArrayList (_remoteStores.Values).GetEnumerator();
             }
             finally
             {

@@ -94,16 +94,16 @@ namespace Sydavan.ClientMgt
 				{
 					//
 					// caution:
-					// while .target_ can actually be null when .method_ is a static
-					// method, we should have already called .DynamicInvoke() in that case
-					// and returned.  Therefore, it should be safe to call .target_.GetType()
+					// .target_ is null when .method_ is a static method whose
+					// .DynamicInvoke() above threw, so only name its type when there is one
 					//
 					delegateException = e;
 					Debug.WriteLine("Executing delegate failed: " + 
 						delegate_.Method.DeclaringType.FullName + "." +
 						delegate_.Method.Name);
 					Debug.WriteLine(delegateException.ToString());
-					Debug.WriteLine(delegate_.Target.GetType().FullName);
+					if (delegate_.Target != null)
+						Debug.WriteLine(delegate_.Target.GetType().FullName);
 				}
 			}
 		}

@@ -96,7 +96,18 @@ namespace Sydavan.ClientMgt
 		/// <returns>The IEnumerator object for enumerating the collection.</returns>
 		virtual public IEnumerator GetEnumerator()
 		{
-			IEnumerator retVal = _gatewayList.GetEnumerator();
+			IEnumerator retVal = null;
+
+			Monitor.Enter(_gatewayList);
+            try
+            {
+                // Create a copy so it's bounded in time.
+                retVal = new ArrayList(_gatewayList).GetEnumerator();
+            }
+            finally
+            {
+                Monitor.Exit(_gatewayList);
+            }
 			return retVal;
 		}
         
