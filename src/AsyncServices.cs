@@ -173,7 +173,7 @@ namespace Sydavan.ClientMgt
 			return (ar);
 		}
 
-		protected void hl()
+		protected void FinalizeNow()
 		{
 			GC.SuppressFinalize(this);
 			MethodInfo finalize = typeof(object).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic);

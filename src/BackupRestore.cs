@@ -199,10 +199,10 @@ namespace Sydavan.ClientMgt
 		/// <para>Raises the BackRestChanged event.</para>
 		/// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_BackRestChanged(BackupRestore i1)
+        protected void raise_BackRestChanged(BackupRestore backrest)
         {
             if (BackRestChanged != null)
-                BackRestChanged(i1);
+                BackRestChanged(backrest);
         }
         
         /// <summary>
@@ -214,10 +214,10 @@ namespace Sydavan.ClientMgt
 		/// <para>Raises the BackRestComplete event.</para>
 		/// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_BackRestComplete(BackupRestore i1)
+        protected void raise_BackRestComplete(BackupRestore backrest)
         {
             if (BackRestComplete != null)
-                BackRestComplete(i1);
+                BackRestComplete(backrest);
         }
 	}
 }

@@ -561,11 +561,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the HostStatusChanged event with the given IHost as an argument.
         /// </summary>
-        protected void raise_HostStatusChanged(IHost i1)
+        protected void raise_HostStatusChanged(IHost host)
         {
             if (_hostStatusChanged != null)
             {
-                _hostStatusChanged.Invoke(i1);
+                _hostStatusChanged.Invoke(host);
             }
         }
 
@@ -594,11 +594,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the HostStatisticsChanged event with the given IHost as an argument.
         /// </summary>
-        protected void raise_HostStatisticsChanged(IHost i1)
+        protected void raise_HostStatisticsChanged(IHost host)
         {
             if (_hostStatisticsChanged != null)
             {
-                _hostStatisticsChanged.Invoke(i1);
+                _hostStatisticsChanged.Invoke(host);
             }
         }
 
@@ -624,11 +624,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the HostParametersChanged event with the given IHost as an argument.
         /// </summary>
-        protected void raise_HostParametersChanged(IHost i1)
+        protected void raise_HostParametersChanged(IHost host)
         {
             if(_hostParametersChanged != null)
             {
-                _hostParametersChanged.Invoke(i1);
+                _hostParametersChanged.Invoke(host);
             }
         }
     }

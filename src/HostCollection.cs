@@ -334,11 +334,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the HostAdded event with the given IHost as an argument.
         /// </summary>
-        protected void raise_HostAdded(IHost i1)
+        protected void raise_HostAdded(IHost host)
         {
             if (_hostAdded != null)
             {
-                _hostAdded.Invoke(i1);
+                _hostAdded.Invoke(host);
             }
         }
 
@@ -361,11 +361,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the HostRemoved event with the given IHost as an argument.
         /// </summary>
-        protected void raise_HostRemoved(IHost i1)
+        protected void raise_HostRemoved(IHost host)
         {
             if (_hostRemoved != null)
             {
-                _hostRemoved.Invoke(i1);
+                _hostRemoved.Invoke(host);
             }
         }
     }

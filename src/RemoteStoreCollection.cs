@@ -414,11 +414,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the RemoteStoreAdded event with the given IRemoteStore as an argument.
         /// </summary>
-        protected void raise_RemoteStoreAdded(IRemoteStore i1)
+        protected void raise_RemoteStoreAdded(IRemoteStore remoteStore)
         {
             if(_remoteStoreAdded != null)
             {
-                _remoteStoreAdded.Invoke(i1);
+                _remoteStoreAdded.Invoke(remoteStore);
             }
         }
 
@@ -439,11 +439,11 @@ namespace Sydavan.ClientMgt
         /// <summary>
         /// Raise the RemoteStoreRemoved event with the given IRemoteStore as an argument.
         /// </summary>
-        protected void raise_RemoteStoreRemoved(IRemoteStore i1)
+        protected void raise_RemoteStoreRemoved(IRemoteStore remoteStore)
         {
             if(_remoteStoreRemoved != null)
             {
-                _remoteStoreRemoved.Invoke(i1);
+                _remoteStoreRemoved.Invoke(remoteStore);
             }
         }
     }

@@ -96,10 +96,10 @@ namespace Sydavan.ClientMgt
 		/// Raises the LocalHostAvailabilityChanged event.
 		/// </summary>
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_LocalHostAvailabilityChanged(bool i1)
+        protected void raise_LocalHostAvailabilityChanged(bool isUnavailable)
         {
             if (LocalHostAvailabilityChanged != null)
-                LocalHostAvailabilityChanged(i1);
+                LocalHostAvailabilityChanged(isUnavailable);
         }
         
         /// <summary>

@@ -74,7 +74,7 @@ namespace Sydavan.ClientMgt
 		private void HostChangeCallback(IAsyncResult asyncResult)
 		{
 			bool isAutoRefresh = false;
-			bool isAutoRefreshRunning = false;
+			bool isLeavingAutoRefresh = false;
 			
 			lock(this)
 			{
@@ -83,7 +83,7 @@ namespace Sydavan.ClientMgt
 				// async wait for host changed event
 				if (isAutoRefresh == false)
 				{
-					isAutoRefreshRunning = true;
+					isLeavingAutoRefresh = true;
 					_autoRefreshRunning = false;
 				}
 			}
@@ -104,7 +104,7 @@ namespace Sydavan.ClientMgt
 			}
 			// if we haven't left auto-refresh mode we need to restart the async wait for a host
 			// changed event
-			if (isAutoRefreshRunning == false)
+			if (isLeavingAutoRefresh == false)
 			{
 				StateChangeServices.Instance.BeginWaitForHostChange(UInt32.MaxValue, hostChangeCallback, null);
 			}
