@@ -23,13 +23,13 @@ namespace Sydavan.ClientMgt
 		/// <summary>
 		/// Gets notified in whenever the local host becomes malfunctioning or
 		/// available again (local host unavailability is signified by the 
-		/// StateServerErrors ERR_CLIENT_UNAVAILABLE).
+		/// StateServerErrors CANT_OPEN).
 		/// </summary>
 		/// <param name="status">StateServerErrors status indicating either
-		/// ERR_SUCCESS or ERR_CLIENT_UNAVAILABLE.</param>
+		/// OK or CANT_OPEN.</param>
 		internal void UpdateLocalHostStatus(int status)
 		{
-			bool localHostUnavailable = (status == -117);
+			bool localHostUnavailable = (status == (int)StateServerErrors.CANT_OPEN);
 
 			Monitor.Enter(this);
 			try

@@ -320,7 +320,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginRestartAllHosts(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, 4, callback, asyncState);
+			IAsyncResult tmp = ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_RESET, callback, asyncState);
 			return tmp;
 		}
 		public virtual void EndRestartAllHosts(IAsyncResult asyncResult)

@@ -96,7 +96,7 @@ namespace Sydavan.ClientMgt
 				throw new ArgumentOutOfRangeException("secondsBetweenTries");
 			}
 			climgtStatus = CLIMGT_Interop.Climgt_set_retry_params(numTries, secondsBetweenTries);
-			if (climgtStatus != 1)
+			if (climgtStatus != (int)StateServerErrors.OK)
 			{
 				throw new ClientManagementException(climgtStatus.ToString() + " returned from Climgt_set_retry_params");
 			}
