@@ -20,10 +20,8 @@ namespace Sydavan.ClientMgt
 		{
 			WorkItem workItem = null;
 			WorkItem equivalentWorkItem = null;
-			Exception exception = null;
 
 			// take the next work item off the queue 
-			workItem = null; // to make compiler happy
 			Monitor.Enter(workQueue.SyncRoot);
 			try
 			{
@@ -52,9 +50,8 @@ namespace Sydavan.ClientMgt
 				}
 				catch (Exception x)
 				{
-					exception = x;
-					workItem.AsyncResult.Exception = exception;
-					Utility.DbgTrace("DoWork in {0} failed: {1}", this, exception);
+					workItem.AsyncResult.Exception = x;
+					Utility.DbgTrace("DoWork in {0} failed: {1}", this, x);
 				}
 
 				// 

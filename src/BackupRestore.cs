@@ -49,10 +49,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
 		public unsafe IAsyncResult BeginBackup(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal;
-
-			retVal = ManagementServices.Instance.BeginStartBackup(br_args, callback, asyncState);
-			return retVal;
+			return ManagementServices.Instance.BeginStartBackup(br_args, callback, asyncState);
 		}
 
 		/// <summary>
@@ -89,10 +86,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
 		public unsafe IAsyncResult BeginRestore(CLIMGT_BR_ARGS* br_args, AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal;
-
-			retVal = ManagementServices.Instance.BeginStartRestore(br_args, callback, asyncState);
-			return retVal;
+			return ManagementServices.Instance.BeginStartRestore(br_args, callback, asyncState);
 		}
 
 		/// <summary>
@@ -111,10 +105,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>Returns a BackRestResult object corresponding to the current/last backup or attempted backup.</returns>
 		public BackRestResult CancelBackupOrRestore()
 		{
-			BackRestResult retVal;
-
-			retVal = EndCancelBackupOrRestore(BeginCancelBackupOrRestore(null, null));
-			return retVal;
+			return EndCancelBackupOrRestore(BeginCancelBackupOrRestore(null, null));
 		}
 
 		/// <summary>
@@ -130,10 +121,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
 		public IAsyncResult BeginCancelBackupOrRestore(AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal;
-
-			retVal = ManagementServices.Instance.BeginBackRestCancel(callback, asyncState);
-			return retVal;
+			return ManagementServices.Instance.BeginBackRestCancel(callback, asyncState);
 		}
 
 		/// <summary>
@@ -145,10 +133,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>Returns a BackRestResult object corresponding to the current/last backup or attempted backup.</returns>
 		public BackRestResult EndCancelBackupOrRestore(IAsyncResult asyncResult)
 		{
-			BackRestResult retVal;
-
-			retVal = ManagementServices.Instance.EndBackRestCancel(asyncResult);
-			return retVal;
+			return ManagementServices.Instance.EndBackRestCancel(asyncResult);
 		}
 
 		/// <summary>
@@ -173,10 +158,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>An IAsyncResult that contains information about whether the method completed synchronously or not.</returns>
 		public IAsyncResult BeginRefresh(AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal;
-
-			retVal = ManagementServices.Instance.BeginGetBackRestStatus(callback, asyncState);
-			return retVal;
+			return ManagementServices.Instance.BeginGetBackRestStatus(callback, asyncState);
 		}
 
 		/// <summary>

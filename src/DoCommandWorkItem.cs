@@ -457,8 +457,7 @@ namespace Sydavan.ClientMgt
 			}
 			finally
 			{
-				IntPtr ip = new IntPtr(ansiName);
-				System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
+				System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(ansiName));
 			}
 		}
 	}
@@ -550,8 +549,7 @@ namespace Sydavan.ClientMgt
 			{
 				if (ansiName != null)
 				{
-					IntPtr ip = new IntPtr(ansiName);
-					System.Runtime.InteropServices.Marshal.FreeHGlobal(ip);
+					System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(ansiName));
 				}
 			}
 		}

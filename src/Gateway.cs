@@ -40,10 +40,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				IPAddress retVal = null;
-
-				retVal = _ipAddress;
-				return retVal;
+				return _ipAddress;
 			}
 		}
 
@@ -56,10 +53,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				int retVal = 0;
-
-				retVal = _port;
-				return retVal;
+				return _port;
 			}
 		}
 

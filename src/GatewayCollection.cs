@@ -136,10 +136,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				int retVal = 0;
-
-				retVal = _gatewayList.Count;
-				return retVal;
+				return _gatewayList.Count;
 			}
 		}
 		
@@ -150,10 +147,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				object retVal = null;
-
-				retVal = _gatewayList;
-				return retVal;
+				return _gatewayList;
 			}
 		}
         
@@ -186,10 +180,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				bool retVal = false;
-
-				retVal = true;
-				return retVal;
+				return true;
 			}
 		}
         
@@ -203,10 +194,7 @@ namespace Sydavan.ClientMgt
 		/// or block on the call to AsyncWaitHandle) or to complete the gateway retrieval operation.</returns>
 		public IAsyncResult BeginRefresh(AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal = null;
-
-			retVal = ManagementServices.Instance.BeginGetRemoteStoreInfo(_remoteStore.Name, callback, asyncState);
-			return retVal;
+			return ManagementServices.Instance.BeginGetRemoteStoreInfo(_remoteStore.Name, callback, asyncState);
 		}
 
 
@@ -259,11 +247,8 @@ namespace Sydavan.ClientMgt
 		/// or block on the call to AsyncWaitHandle) or to complete the gateway request operation.</returns>
 		virtual public IAsyncResult BeginPopulate(AsyncCallback callback, object asyncState)
 		{
-			IAsyncResult retVal = null;
-
-			retVal = ManagementServices.Instance.BeginInvokeClientCommand(_remoteStore.Name, 
+			return ManagementServices.Instance.BeginInvokeClientCommand(_remoteStore.Name, 
 				5u, callback, asyncState);
-			return retVal;
 		}
 
 		/// <summary>

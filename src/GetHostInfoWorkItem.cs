@@ -24,9 +24,7 @@ namespace Sydavan.ClientMgt
 
 		internal override bool IsEquivalentRequest(object workItem)
 		{
-			GetHostInfoWorkItem other = null;
-			other = (GetHostInfoWorkItem)workItem;
-			return (other._host_id == _host_id);
+			return (((GetHostInfoWorkItem)workItem)._host_id == _host_id);
 		}
 
 		internal override int GetRequestHashCode()

@@ -88,15 +88,13 @@ namespace Sydavan.ClientMgt
             }
 
             int year;
-            DateTime date;
             try
             {
-                year = ((int) ((int) uintDate >> 12) & (int) 0xF) + 2000;
+                year = (((int) uintDate >> 12) & 0xF) + 2000;
                 if (year < 2008)
                     year += 16;
 
-                date = new DateTime (year, (int)((int)uintDate >> 8) & 0x0F, (int)uintDate & 0xFF);
-                return date;
+                return new DateTime (year, ((int)uintDate >> 8) & 0x0F, (int)uintDate & 0xFF);
             }
             catch(Exception)
             {
@@ -237,12 +235,7 @@ namespace Sydavan.ClientMgt
         /// </remarks>
         public virtual int CompareTo(Object obj)
         {
-            Host host = null;
-
-            host = (Host) obj;
-
-            int result = ipComparer.Compare(Address, host.Address);
-            return result;
+            return ipComparer.Compare(Address, ((Host) obj).Address);
         }
 
         /// <summary>
@@ -518,8 +511,6 @@ namespace Sydavan.ClientMgt
         /// </exception>
         public virtual void EndRestartService(IAsyncResult asyncResult)
         {
-            // preserve the status we had before we sent the reset command
-            HostStatus prevStatus = Status;
             ManagementServices.Instance.EndDoCommand(asyncResult);
         }
 
@@ -531,7 +522,7 @@ namespace Sydavan.ClientMgt
             get
             {
                 // Fractional megabytes round up to the next whole Megabyte.
-                return (uint) Math.Ceiling((double)ObjectMemoryKBytes / 1024.0);
+                return (uint) Math.Ceiling(ObjectMemoryKBytes / 1024.0);
             }
         }
 

@@ -54,9 +54,6 @@ namespace Sydavan.ClientMgt
             _hostAdded = null;
             _hostRemoved = null;
 
-            _hostAdded = null;
-            _hostRemoved = null;
-
             _hostList = new ArrayList();
             _hostMap = new Hashtable();
         }
@@ -100,7 +97,7 @@ namespace Sydavan.ClientMgt
 
             if (typeof(Host).IsAssignableFrom(host.GetType()))
             {
-                ((Sydavan.ClientMgt.Host) host).UnsubscribeAllEventHandlers();
+                ((Host) host).UnsubscribeAllEventHandlers();
             }
         }
 
@@ -202,13 +199,11 @@ namespace Sydavan.ClientMgt
         /// </summary>
         public virtual IEnumerator GetEnumerator()
         {
-            IHost[] tmp = null;
             Monitor.Enter (this);
             try
             {
                 // Create a copy so it's bounded in time.
-                tmp = (IHost[])(_hostList.ToArray(typeof (IHost)));
-                return tmp.GetEnumerator();
+                return _hostList.ToArray(typeof (IHost)).GetEnumerator();
             }
             finally
             {

@@ -24,8 +24,6 @@ namespace Sydavan.ClientMgt
 			IPAddress first = null;
 			IPAddress second = null;
 
-			src = null;
-			dst = null;
 			if (x == null)
             {
                 throw new ArgumentNullException("x");

@@ -32,13 +32,11 @@ namespace Sydavan.ClientMgt
             UInt32 subBugVersion =
                 (version >> (int)subBugVersionBitsShift) & subBugVersionMask;
 
-            Version v = new Version(
+            return new Version(
                 (int)majorVersion,
                 (int)minorVersion,
                 (int)bugVersion,
                 (int)subBugVersion);
-            
-            return v;
         }
 
         /// <summary>
@@ -48,9 +46,7 @@ namespace Sydavan.ClientMgt
         {
             get
             {
-                UInt32 ClimgtVersion = CLIMGT_Interop.Climgt_get_version();
-                Version v = VersionFromULONG(ClimgtVersion);
-                return v;
+                return VersionFromULONG(CLIMGT_Interop.Climgt_get_version());
             }
         }
     }   

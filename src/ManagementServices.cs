@@ -107,9 +107,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndDoCommand(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -135,9 +133,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndClearStore(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -165,10 +161,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The MGTI_HOST_INFO of the host.</returns>
 		public MGTI_HOST_INFO EndGetHostInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetHostInfoWorkItem)mgtiAsyncResult.Result).host_info;
+			return ((GetHostInfoWorkItem)WaitToComplete(asyncResult).Result).host_info;
 		}
 
 		/// <summary>
@@ -194,9 +187,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndSetHostInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -224,10 +215,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The MGTI_STOR_INFO of the local store.</returns>
 		public MGTI_STOR_INFO EndGetStoreInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetStoreInfoWorkItem)mgtiAsyncResult.Result).store_info;
+			return ((GetStoreInfoWorkItem)WaitToComplete(asyncResult).Result).store_info;
 		}
 
 		/// <summary>
@@ -254,11 +242,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public HostDescription[] EndGetHostList(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-
-			return ((GetHostListWorkItem)mgtiAsyncResult.Result).hostDescription;
+			return ((GetHostListWorkItem)WaitToComplete(asyncResult).Result).hostDescription;
 		}
 
 		/// <summary>
@@ -285,9 +269,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndTestStore(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -315,10 +297,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>A ClientAndStoreInfo object corresponding to the request that was requested.</returns>
 		public ClientAndStoreInfo EndGetClientInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetClientInfoWorkItem)mgtiAsyncResult.Result).clientAndStoreInfo;
+			return ((GetClientInfoWorkItem)WaitToComplete(asyncResult).Result).clientAndStoreInfo;
 		}
 
 		/// <summary>
@@ -346,10 +325,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>A RemoteStoreStats object corresponding to the request that was requested.</returns>
 		public RemoteStoreStats[] EndGetClientStats(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetClientStatsWorkItem)mgtiAsyncResult.Result).remoteStoreStats;
+			return ((GetClientStatsWorkItem)WaitToComplete(asyncResult).Result).remoteStoreStats;
 		}
 
 		/// <summary>
@@ -378,10 +354,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The MGTI_REM_STORE_INFO of the remote store.</returns>
 		public MGTI_REM_STORE_INFO EndGetRemoteStoreInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetRemoteStoreInfoWorkItem)mgtiAsyncResult.Result).store_info;
+			return ((GetRemoteStoreInfoWorkItem)WaitToComplete(asyncResult).Result).store_info;
 		}
 
 		/// <summary>
@@ -410,10 +383,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The MGTI_REM_STORE_STATS of the remote store.</returns>
 		public MGTI_REM_STORE_STATS EndGetRemoteStoreStats(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetRemoteStoreStatsWorkItem)mgtiAsyncResult.Result).store_stats;
+			return ((GetRemoteStoreStatsWorkItem)WaitToComplete(asyncResult).Result).store_stats;
 		}
 
 		/// <summary>
@@ -446,10 +416,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The MGTI_REM_STORE_INFO of the new remote store.</returns>
 		public MGTI_REM_STORE_INFO EndAddRemoteStore(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((AddRemoteStoreWorkItem)mgtiAsyncResult.Result).remstore_info;
+			return ((AddRemoteStoreWorkItem)WaitToComplete(asyncResult).Result).remstore_info;
 		}
 
 		/// <summary>
@@ -477,9 +444,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndRemoveRemoteStore(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -509,9 +474,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndAddRemoteGateway(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -541,9 +504,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndRemoveRemoteGateway(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -572,9 +533,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndInvokeClientCommand(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -604,9 +563,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndSetRemoteStoreInfo(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -633,9 +590,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndStartBackup(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -663,9 +618,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The reference to the pending asynchronous request to finish.</param>
 		public void EndStartRestore(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 
 		/// <summary>
@@ -693,14 +646,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>BackRestResult status information associated with the current backup or restore operation</returns>
 		public BackRestResult EndBackRestCancel(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-			BackRestResult result = BackRestResult.Ok;
-			BackRestResult retVal = BackRestResult.Ok;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			result = ((CancelBackRestWorkItem)mgtiAsyncResult.Result).result;
-			retVal = result;
-			return retVal;
+			return ((CancelBackRestWorkItem)WaitToComplete(asyncResult).Result).result;
 		}
 
 		/// <summary>
@@ -728,10 +674,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The poll results of the current or last backup or restore.</returns>
 		public CLIMGT_BR_POLL_RESULTS EndGetBackRestStatus(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			return ((GetBackRestStatusWorkItem)mgtiAsyncResult.Result).poll_results;
+			return ((GetBackRestStatusWorkItem)WaitToComplete(asyncResult).Result).poll_results;
 		}
 
 		/// <summary>
@@ -759,13 +702,7 @@ namespace Sydavan.ClientMgt
 		/// <returns>The list of app names contained in the app map</returns>
 		public StringCollection EndGetAppNames(IAsyncResult asyncResult)
 		{
-			StringCollection retVal = null;
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			retVal = null;
-			mgtiAsyncResult = WaitToComplete(asyncResult);
-			retVal = ((GetAppNamesWorkItem)mgtiAsyncResult.Result).appNames;
-			return retVal;
+			return ((GetAppNamesWorkItem)WaitToComplete(asyncResult).Result).appNames;
 		}
 	}
 }

@@ -151,7 +151,7 @@ namespace Sydavan.ClientMgt
                 SetStatus(StoreStatus.Unknown);
             else
             {
-                IAsyncResult ar = BeginRefresh( 
+                BeginRefresh( 
                     new AsyncCallback(FinishUpdatingLocalStoreAvailability),
                     null);
             }

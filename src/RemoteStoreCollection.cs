@@ -314,12 +314,8 @@ namespace Sydavan.ClientMgt
         /// </exception>
         public virtual void EndRefresh (IAsyncResult asyncResult)
         {
-            RemoteStoreStats [] storeArray = null;
-		
-            storeArray = ManagementServices.Instance.EndGetClientStats(asyncResult);
-
             // Do the actual work
-            Refresh (storeArray);
+            Refresh (ManagementServices.Instance.EndGetClientStats(asyncResult));
         }
 
         /// <summary>

@@ -125,9 +125,7 @@ namespace Sydavan.ClientMgt
 		/// <param name="asyncResult">The IAsyncResult representing the pending operation.</param>
 		public void EndWaitForHostChange(IAsyncResult asyncResult)
 		{
-			MgtiAsyncResult mgtiAsyncResult = null;
-
-			mgtiAsyncResult = WaitToComplete(asyncResult);
+			WaitToComplete(asyncResult);
 		}
 	}
 }

@@ -71,8 +71,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				StoreStatus tmp = (StoreStatus)storeInfo.status;
-				return tmp;
+				return (StoreStatus)storeInfo.status;
 			}
 		}
 
@@ -81,8 +80,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.objectCount;
-				return tmp;
+				return storeInfo.objectCount;
 			}
 		}
 
@@ -91,8 +89,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.objectMemoryKBytes;
-				return tmp;
+				return storeInfo.objectMemoryKBytes;
 			}
 		}
 
@@ -101,8 +98,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.partitionCount;
-				return tmp;
+				return storeInfo.partitionCount;
 			}
 		}
 
@@ -111,8 +107,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.createsPerSecond;
-				return tmp;
+				return storeInfo.createsPerSecond;
 			}
 		}
 
@@ -121,8 +116,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.readsPerSecond;
-				return tmp;
+				return storeInfo.readsPerSecond;
 			}
 		}
 
@@ -131,8 +125,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.updatesPerSecond;
-				return tmp;
+				return storeInfo.updatesPerSecond;
 			}
 		}
 
@@ -141,8 +134,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.deletesPerSecond;
-				return tmp;
+				return storeInfo.deletesPerSecond;
 			}
 		}
 
@@ -151,8 +143,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				uint tmp = storeInfo.activeHostCount;
-				return tmp;
+				return storeInfo.activeHostCount;
 			}
 		}
 	}

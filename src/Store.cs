@@ -163,8 +163,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				bool tmp = _autoRefresh;
-				return tmp;
+				return _autoRefresh;
 			}
 			set
 			{
@@ -196,8 +195,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				IHostCollection tmp = (IHostCollection)_hosts;
-				return tmp;
+				return _hosts;
 			}
 		}
 
@@ -206,8 +204,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				BackupRestore tmp = _backupRestore;
-				return tmp;
+				return _backupRestore;
 			}
 		}
 
@@ -215,27 +212,19 @@ namespace Sydavan.ClientMgt
 		/// <returns>Collection of application names</returns>
 		public virtual StringCollection GetAppNames()
 		{
-			StringCollection tmp = EndGetAppNames(BeginGetAppNames(null, null));
-
-			return tmp;
+			return EndGetAppNames(BeginGetAppNames(null, null));
 		}
 		public virtual IAsyncResult BeginGetAppNames(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginGetAppNames(callback, asyncState);
-
-			return tmp;
+			return ManagementServices.Instance.BeginGetAppNames(callback, asyncState);
 		}
 		public virtual StringCollection EndGetAppNames(IAsyncResult asyncResult)
 		{	
-			StringCollection tmp = ManagementServices.Instance.EndGetAppNames(asyncResult);
-			
-			return tmp;
+			return ManagementServices.Instance.EndGetAppNames(asyncResult);
 		}
 		public virtual IAsyncResult BeginRefresh(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginGetStoreInfo(callback, asyncState);
-			
-			return tmp;
+			return ManagementServices.Instance.BeginGetStoreInfo(callback, asyncState);
 		}
 
 		/// <summary>Stop every active host in the store.</summary>
@@ -260,8 +249,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginStopAllHosts(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_STOP, callback, asyncState);
-			return tmp;
+			return ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_STOP, callback, asyncState);
 		}
 		public virtual void EndStopAllHosts(IAsyncResult asyncResult)
 		{	
@@ -290,8 +278,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginStartAllHosts(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_START, callback, asyncState);
-			return tmp;
+			return ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_START, callback, asyncState);
 		}
 		public virtual void EndStartAllHosts(IAsyncResult asyncResult)
 		{	
@@ -320,8 +307,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginRestartAllHosts(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_RESET, callback, asyncState);
-			return tmp;
+			return ManagementServices.Instance.BeginDoCommand(UInt32.MaxValue, (uint)Commands.HOST_RESET, callback, asyncState);
 		}
 		public virtual void EndRestartAllHosts(IAsyncResult asyncResult)
 		{	
@@ -335,9 +321,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginClearAllObjects(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginClearStore(callback, asyncState);
-			
-			return tmp;
+			return ManagementServices.Instance.BeginClearStore(callback, asyncState);
 		}
 		public virtual void EndClearAllObjects(IAsyncResult asyncResult)
 		{	
@@ -375,9 +359,7 @@ namespace Sydavan.ClientMgt
 		}
 		public virtual IAsyncResult BeginTestStore(AsyncCallback callback, object asyncState)
 		{	
-			IAsyncResult tmp = ManagementServices.Instance.BeginTestStore(callback, asyncState);
-			
-			return tmp;
+			return ManagementServices.Instance.BeginTestStore(callback, asyncState);
 		}
 		public virtual void EndTestStore(IAsyncResult asyncResult)
 		{	
@@ -386,10 +368,7 @@ namespace Sydavan.ClientMgt
 
 		public virtual void QueueAsyncCallback(AsyncCallback callback, object asyncState)
 		{
-			MgtiAsyncResult asyncResult = null;
-			
-			asyncResult = new MgtiAsyncResult(asyncState);
-			Utility.FireEvent(callback, asyncResult);
+			Utility.FireEvent(callback, new MgtiAsyncResult(asyncState));
 		}
 
 		/// <summary>The amount of memory the store has dynamically allocated to hold objects.</summary>
@@ -398,8 +377,7 @@ namespace Sydavan.ClientMgt
 			get
 			{
 				// round up to 1 MB
-				uint tmp = (uint)Math.Ceiling(((double)ObjectMemoryKBytes) / 1024.0);
-				return tmp;
+				return (uint)Math.Ceiling(ObjectMemoryKBytes / 1024.0);
 			}
 		}
 

@@ -35,8 +35,7 @@ namespace Sydavan.ClientMgt
 
         public static string GetString(string resourceName)
         {
-            string val = ResourceManager.GetString(resourceName);
-            return val;
+            return ResourceManager.GetString(resourceName);
         }
 
 		public static string ERR_BAD_DATE

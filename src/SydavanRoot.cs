@@ -53,8 +53,7 @@ namespace Sydavan.ClientMgt
 		{
 			get
 			{
-				IStore tmp = _localStore;
-				return tmp;
+				return _localStore;
 			}
 		}
 		
@@ -67,8 +66,7 @@ namespace Sydavan.ClientMgt
 				{
 					RefreshRemoteStoreCollection();
 				}
-				IRemoteStoreCollection tmp = _remoteStoreCollection;
-				return tmp;
+				return _remoteStoreCollection;
 			}
 		}
 
@@ -79,8 +77,7 @@ namespace Sydavan.ClientMgt
 			get
 			{
 				RefreshRemoteStoreCollection();
-				bool tmp = _isGeosLicensed;
-				return tmp;
+				return _isGeosLicensed;
 			}
 		}
 		public void SetClientRetryParameters(int numTries, int secondsBetweenTries)

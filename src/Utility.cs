@@ -40,13 +40,9 @@ namespace Sydavan.ClientMgt
 			public void DoWork()
 			{
 				object target						= null;
-				Exception delegateException			= null;
 				ICustomEventDispatch			target_form	= null;
 				Type							delegate_type	= null;
 				MethodInfo						method = null;
-				delegate_type	= null;
-				target_form    = null;
-				delegateException = null;
 				try
 				{
 					target = delegate_.Target;
@@ -97,11 +93,10 @@ namespace Sydavan.ClientMgt
 					// .target_ is null when .method_ is a static method whose
 					// .DynamicInvoke() above threw, so only name its type when there is one
 					//
-					delegateException = e;
 					Debug.WriteLine("Executing delegate failed: " + 
 						delegate_.Method.DeclaringType.FullName + "." +
 						delegate_.Method.Name);
-					Debug.WriteLine(delegateException.ToString());
+					Debug.WriteLine(e.ToString());
 					if (delegate_.Target != null)
 						Debug.WriteLine(delegate_.Target.GetType().FullName);
 				}
@@ -156,8 +151,6 @@ namespace Sydavan.ClientMgt
 			MethodInfo				method = null;
 			Type					currType = null;
 			ICustomEventDispatch	currDispatch = null;
-			Exception				fireAndForgetException = null;
-			Exception				inlineException = null;
 
 			if (invocationList == null)
 				return;
@@ -193,8 +186,7 @@ namespace Sydavan.ClientMgt
 							}
 							catch (Exception e)
 							{
-								inlineException = e;
-								Debug.WriteLine("InLine FireEvent failed: " + inlineException); // warning: this code depends on the definition of Object.ToString()
+								Debug.WriteLine("InLine FireEvent failed: " + e); // warning: this code depends on the definition of Object.ToString()
 							}
 							continue; // to the next count
 						}
@@ -224,8 +216,7 @@ namespace Sydavan.ClientMgt
 					}
 					catch (Exception e)
 					{
-						fireAndForgetException = e;
-						Debug.WriteLine("FireEvent failed: " + fireAndForgetException); // warning: this code depends on the definition of Object.ToString()
+						Debug.WriteLine("FireEvent failed: " + e); // warning: this code depends on the definition of Object.ToString()
 						//
 						// this try/catch is here just to help with some debugging
 						//
@@ -276,8 +267,7 @@ namespace Sydavan.ClientMgt
 
 		internal static IPAddress IPAddressFromUInt(uint ipAddr)
 		{
-			IPAddress ip = new IPAddress(IPAddress.HostToNetworkOrder(unchecked((int)ipAddr)) & 0xFFFFFFFF);
-			return ip;
+			return new IPAddress(IPAddress.HostToNetworkOrder(unchecked((int)ipAddr)) & 0xFFFFFFFF);
 		}
 
 		internal static uint IPAddressToUInt(IPAddress ipAddress)

@@ -12,10 +12,7 @@ namespace Sydavan.ClientMgt
 
 		internal override bool IsEquivalentRequest(object workItem)
 		{
-			bool retVal = false;
-
-			retVal = ((WaitForHostChangeWorkItem)workItem)._host_id == _host_id;
-			return retVal;
+			return ((WaitForHostChangeWorkItem)workItem)._host_id == _host_id;
 		}
 
 		/// <summary>

@@ -19,14 +19,12 @@ namespace Sydavan.ClientMgt
         }
 
         internal virtual bool IsEquivalentRequest(object workItem) {
-            bool result = false;
             // For the benefit of classes that extend this class
-            return result;
+            return false;
         }
 
         internal virtual int GetRequestHashCode() {
-            int hashCode = 0;
-            return hashCode;
+            return 0;
         }
 
         // This member function allows us to build a linked list of equivalent work items.
@@ -36,8 +34,7 @@ namespace Sydavan.ClientMgt
         }
 
         internal WorkItem NextEquivalentWorkItem() {
-            WorkItem workItem = linkedWorkItem;
-            return workItem;
+            return linkedWorkItem;
         }
 
         public MgtiAsyncResult AsyncResult {
