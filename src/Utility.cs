@@ -14,7 +14,7 @@ namespace Sydavan.ClientMgt
 	{
 		/**********
 		 * For delegates in loop invocations which cannot be called in-line (for example they
-		 * don't implement ICustDispatch / they don't match the target form type), we call
+		 * don't implement ICustomEventDispatch / they don't match the target form type), we call
 		 * the delegate on a thread pool thread to prevent nesting of handler calling other
 		 * handlers.
 		 * Rather than creating a thread for each call, we use a threadpool thread and keep
@@ -60,7 +60,7 @@ namespace Sydavan.ClientMgt
 					if (typeof(ICustomEventDispatch).IsAssignableFrom(delegate_type))
 					{
 						//
-						// InvokeRequired == true && ICustDispatch supported
+						// InvokeRequired == true && ICustomEventDispatch supported
 						//
 						target_form = (ICustomEventDispatch)target;
 						target_form.Invoke(delegate_, args);
@@ -68,7 +68,7 @@ namespace Sydavan.ClientMgt
 					else
 					{
 						//
-						// InvokeRequired == true && Target doesn't support ICustDispatch,
+						// InvokeRequired == true && Target doesn't support ICustomEventDispatch,
 						// just call directly
 						//
 						delegate_.DynamicInvoke(args);
@@ -90,7 +90,7 @@ namespace Sydavan.ClientMgt
 				{
 					//
 					// caution:
-					// .target_ is null when .method_ is a static method whose
+					// delegate_.Target is null when delegate_.Method is a static method whose
 					// .DynamicInvoke() above threw, so only name its type when there is one
 					//
 					Debug.WriteLine("Executing delegate failed: " + 

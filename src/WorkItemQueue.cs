@@ -91,7 +91,7 @@ internal class WorkItemComparer : IEqualityComparer
 /// in order to avoid the API handing back a 'busy' error code.
 /// In order to decide which interaction requests can be serialized and which cannot, the client
 /// should call RequiresExecutionSerialization on the WorkItem to find out.  All client-interaction
-/// WorkItems should return "true" except for the WaitForHostState work item, which can proceed
+/// WorkItems should return "true" except for the WaitForHostChange work item, which can proceed
 /// without waiting for other WorkItems to finish.
 /// Note that the WaitForHostChange work items must also be serialized with respect to each other.
 /// If they were allowed to operate concurrently, it could lead different hosts to have
