@@ -220,9 +220,11 @@ namespace Sydavan.ClientMgt.Tests
         {
             IHost host = store.Hosts[2];
             int storeChanges = 0;
-            store.StoreStatusChanged += s => Interlocked.Increment(ref storeChanges);
             store.Refresh();
+            store.StoreStatusChanged += s => Interlocked.Increment(ref storeChanges);
             store.AutoRefresh = true;
+            // Auto refresh follows the changes made after its wait, queued on a worker, has reached the service
+            Thread.Sleep(1000);
             try
             {
                 new Store().Hosts[2].Start();
