@@ -183,8 +183,9 @@ namespace Sydavan.ClientMgt
         [System.Runtime.CompilerServices.SpecialName]
         protected void raise_BackRestChanged(BackupRestore backrest)
         {
-            if (BackRestChanged != null)
-                BackRestChanged(backrest);
+            BackRestChangedEventHandler eventDelegate = BackRestChanged;
+            if (eventDelegate != null)
+                eventDelegate(backrest);
         }
         
         /// <summary>
@@ -198,8 +199,9 @@ namespace Sydavan.ClientMgt
         [System.Runtime.CompilerServices.SpecialName]
         protected void raise_BackRestComplete(BackupRestore backrest)
         {
-            if (BackRestComplete != null)
-                BackRestComplete(backrest);
+            BackRestCompleteEventHandler eventDelegate = BackRestComplete;
+            if (eventDelegate != null)
+                eventDelegate(backrest);
         }
 	}
 }

@@ -235,6 +235,10 @@ namespace Sydavan.ClientMgt
         /// </remarks>
         public virtual int CompareTo(Object obj)
         {
+            if (obj == null)
+            {
+                return 1;
+            }
             return ipComparer.Compare(Address, ((Host) obj).Address);
         }
 
@@ -554,9 +558,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_HostStatusChanged(IHost host)
         {
-            if (_hostStatusChanged != null)
+            HostChangedEventHandler eventDelegate = _hostStatusChanged;
+            if (eventDelegate != null)
             {
-                _hostStatusChanged.Invoke(host);
+                eventDelegate.Invoke(host);
             }
         }
 
@@ -587,9 +592,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_HostStatisticsChanged(IHost host)
         {
-            if (_hostStatisticsChanged != null)
+            HostChangedEventHandler eventDelegate = _hostStatisticsChanged;
+            if (eventDelegate != null)
             {
-                _hostStatisticsChanged.Invoke(host);
+                eventDelegate.Invoke(host);
             }
         }
 
@@ -617,9 +623,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_HostParametersChanged(IHost host)
         {
-            if(_hostParametersChanged != null)
+            HostChangedEventHandler eventDelegate = _hostParametersChanged;
+            if(eventDelegate != null)
             {
-                _hostParametersChanged.Invoke(host);
+                eventDelegate.Invoke(host);
             }
         }
     }

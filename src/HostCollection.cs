@@ -331,9 +331,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_HostAdded(IHost host)
         {
-            if (_hostAdded != null)
+            HostChangedEventHandler eventDelegate = _hostAdded;
+            if (eventDelegate != null)
             {
-                _hostAdded.Invoke(host);
+                eventDelegate.Invoke(host);
             }
         }
 
@@ -358,9 +359,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_HostRemoved(IHost host)
         {
-            if (_hostRemoved != null)
+            HostChangedEventHandler eventDelegate = _hostRemoved;
+            if (eventDelegate != null)
             {
-                _hostRemoved.Invoke(host);
+                eventDelegate.Invoke(host);
             }
         }
     }

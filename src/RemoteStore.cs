@@ -313,7 +313,7 @@ namespace Sydavan.ClientMgt
 			}
             else if (obj == null)
             {
-				result = -1;
+				result = 1;
 			}
             else
             {

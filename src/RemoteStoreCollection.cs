@@ -412,9 +412,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_RemoteStoreAdded(IRemoteStore remoteStore)
         {
-            if(_remoteStoreAdded != null)
+            RemoteStoreChangedEventHandler eventDelegate = _remoteStoreAdded;
+            if(eventDelegate != null)
             {
-                _remoteStoreAdded.Invoke(remoteStore);
+                eventDelegate.Invoke(remoteStore);
             }
         }
 
@@ -437,9 +438,10 @@ namespace Sydavan.ClientMgt
         /// </summary>
         protected void raise_RemoteStoreRemoved(IRemoteStore remoteStore)
         {
-            if(_remoteStoreRemoved != null)
+            RemoteStoreChangedEventHandler eventDelegate = _remoteStoreRemoved;
+            if(eventDelegate != null)
             {
-                _remoteStoreRemoved.Invoke(remoteStore);
+                eventDelegate.Invoke(remoteStore);
             }
         }
     }

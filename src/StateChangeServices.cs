@@ -98,8 +98,9 @@ namespace Sydavan.ClientMgt
         [System.Runtime.CompilerServices.SpecialName]
         protected void raise_LocalHostAvailabilityChanged(bool isUnavailable)
         {
-            if (LocalHostAvailabilityChanged != null)
-                LocalHostAvailabilityChanged(isUnavailable);
+            LocalHostAvailabilityChangedHandler eventDelegate = LocalHostAvailabilityChanged;
+            if (eventDelegate != null)
+                eventDelegate(isUnavailable);
         }
         
         /// <summary>

@@ -383,23 +383,26 @@ namespace Sydavan.ClientMgt
 
 		protected void RaiseStoreStatusChanged(IStore store)
 		{
-			if (StoreStatusChanged != null)
+			StoreChangedEventHandler eventDelegate = StoreStatusChanged;
+			if (eventDelegate != null)
 			{
-				StoreStatusChanged(store);
+				eventDelegate(store);
 			}
 		}
 		protected void RaiseStoreStatisticsChanged(IStore store)
 		{
-			if (StoreStatisticsChanged != null)
+			StoreChangedEventHandler eventDelegate = StoreStatisticsChanged;
+			if (eventDelegate != null)
 			{
-				StoreStatisticsChanged(store);
+				eventDelegate(store);
 			}
 		}
 		protected void RaiseLocalHostAvailabilityChanged(bool isUnavailable)
 		{
-			if (LocalHostAvailabilityChanged != null)
+			LocalHostAvailabilityChangedHandler eventDelegate = LocalHostAvailabilityChanged;
+			if (eventDelegate != null)
 			{
-				LocalHostAvailabilityChanged(isUnavailable);
+				eventDelegate(isUnavailable);
 			}
 		}
 	} // public class Store

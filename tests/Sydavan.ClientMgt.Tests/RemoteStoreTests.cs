@@ -68,6 +68,7 @@ namespace Sydavan.ClientMgt.Tests
 
             Assert.Equal(2, root.RemoteStores.Count);
             Assert.Equal("East", root.RemoteStores[0].Name);
+            Assert.True(root.RemoteStores[0].CompareTo(null) > 0);
             Assert.Equal(730, root.RemoteStores["West"].ManagementPort);
             Assert.Equal(new[] { "127.0.0.5:731" }, Gateways(root.RemoteStores["West"]));
             Assert.Equal(StoreStatus.Inactive, root.RemoteStores["West"].Status);

@@ -41,6 +41,7 @@ namespace Sydavan.ClientMgt.Tests
             Assert.Equal(3, store.Hosts.Count);
             Assert.True(store.Hosts[0].IsLocal);
             Assert.False(store.Hosts[1].IsLocal);
+            Assert.True(store.Hosts[0].CompareTo(null) > 0);
             Assert.Equal(Ip("127.0.0.2"), store.Hosts[Ip("127.0.0.2")].Address);
             Assert.True(store.Hosts.Contains(Ip("127.0.0.3")));
             Assert.False(store.Hosts.Contains(Ip("127.0.0.9")));
